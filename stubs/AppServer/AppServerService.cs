@@ -17,7 +17,9 @@ namespace AppServer
         private static string Show(object value)
         {
             var items = value as object[];
-            return items == null ? (value ?? "null").ToString() : "{" + string.Join(", ", items.Select(Show)) + "}";
+            if (items != null)
+                return "{" + string.Join(", ", items.Select(Show)) + "}";
+            return value is string ? "\"" + value + "\"" : (value ?? "null").ToString();
         }
 
         /// <summary>Writes the call's console line, then refuses a session with no user.</summary>
