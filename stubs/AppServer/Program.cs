@@ -1,5 +1,5 @@
-// Stand-in for the application server, a host program that cannot be had here: it hosts the
-// AppServerService below on net.tcp so that the bridge's calls reach a real WCF service.
+// Stand-in for the application server, a host program that cannot be had here: it hosts
+// AppServerService on net.tcp so that the bridge's calls reach a real WCF service.
 using System;
 using System.Linq;
 using System.ServiceModel;
