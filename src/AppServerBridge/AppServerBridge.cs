@@ -56,9 +56,7 @@ namespace AppServerBridge
             }
             catch (TimeoutException Tm)
             {
-                InicializaServer();
-                object AS_ApplyUpdatesRes = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return AS_ApplyUpdatesRes == null ? DBNull.Value : AS_ApplyUpdatesRes;
+                throw new System.Runtime.InteropServices.COMException(Tm.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -485,14 +483,9 @@ namespace AppServerBridge
                 pDataOUT = pDatosOut;
                 return res;
             }
-            catch (TimeoutException)
+            catch (TimeoutException Tm)
             {
-                InicializaServer();
-                object[] pDatosIN = (object[])pDataIN;
-                object[] pDatosOut;
-                int res = com.EjecutarSQL(pDatosIN, out pDatosOut, out pStError);
-                pDataOUT = pDatosOut;
-                return res;
+                throw new System.Runtime.InteropServices.COMException(Tm.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

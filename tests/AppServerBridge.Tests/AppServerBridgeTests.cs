@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using Xunit;
@@ -226,18 +227,48 @@ namespace AppServerBridge.Tests
             RestartServer();
             Assert.Equal("Empleados|c|01", bridge.AS_GetRecords("Empleados", -1, out recsOut, 0, "c", ref parameters, ref ownerData));
 
-            int errorCount;
-            RestartServer();
-            Assert.Equal(DBNull.Value, bridge.AS_ApplyUpdates("Empleados", new byte[] { 1 }, -1, out errorCount, ref ownerData));
-
             object dataOut;
-            string error;
-            RestartServer();
-            Assert.Equal(1, bridge.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-
             RestartServer();
             var lost = Assert.Throws<COMException>(() => bridge.Generic(new object[] { "x" }, out dataOut));
             Assert.EndsWith("por favor ingrese nuevamente", lost.Message);
+        }
+
+        /// <summary>Holds the stand-in's updates and statements for 2 s after it logs them.</summary>
+        private class SlowServerLog : StringWriter
+        {
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                if (value.StartsWith("AS_ApplyUpdates") || value.StartsWith("EjecutarSQL"))
+                    System.Threading.Thread.Sleep(2000);
+            }
+        }
+
+        /// <summary>A logged-in bridge whose calls time out after 1 s.</summary>
+        private AppServerBridge ConnectWithShortTimeout()
+        {
+            var bridge = Connect();
+            var channel = (IContextChannel)typeof(AppServerBridge).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bridge);
+            channel.OperationTimeout = TimeSpan.FromSeconds(1);
+            return bridge;
+        }
+
+        [Fact]
+        public void AnUpdateOrStatementThatTimesOutIsNotSentAgain()
+        {
+            var log = new SlowServerLog();
+            Console.SetOut(log);
+            int errorCount;
+            object ownerData = null;
+            var timedOut = Assert.Throws<COMException>(() => ConnectWithShortTimeout().AS_ApplyUpdates("Empleados", new byte[] { 1 }, -1, out errorCount, ref ownerData));
+            Assert.EndsWith("por favor ingrese nuevamente", timedOut.Message);
+
+            object dataOut;
+            string error;
+            timedOut = Assert.Throws<COMException>(() => ConnectWithShortTimeout().EjecutarSQL(new object[] { "UPDATE empleados SET activo = 0" }, out dataOut, out error));
+            Assert.EndsWith("por favor ingrese nuevamente", timedOut.Message);
+            Assert.Single(log.ToString().Split('\n'), line => line.StartsWith("AS_ApplyUpdates("));
+            Assert.Single(log.ToString().Split('\n'), line => line.StartsWith("EjecutarSQL("));
         }
 
         [Fact]
