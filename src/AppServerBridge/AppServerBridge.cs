@@ -45,7 +45,7 @@ namespace AppServerBridge
             {
                 throw new System.Runtime.InteropServices.COMException(AC.Message);
             }
-            catch (CommunicationException Cm)
+            catch (CommunicationException)
             {
                 // Reconnects and retries once. An exception thrown by the retry leaves this try
                 // statement, so it reaches the caller as it is and is not turned into a
@@ -101,14 +101,14 @@ namespace AppServerBridge
             {
                 throw new System.Runtime.InteropServices.COMException(AC.Message);
             }
-            catch (CommunicationException Cm)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object GetRecordMethod = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 Params = "";
                 return GetRecordMethod;
             }
-            catch (TimeoutException Tm)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object GetRecordMethod = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
@@ -143,7 +143,7 @@ namespace AppServerBridge
             {
                 throw new System.Runtime.InteropServices.COMException(AC.Message);
             }
-            catch (CommunicationException Cm)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, pDatos);
@@ -168,7 +168,7 @@ namespace AppServerBridge
             {
                 throw new System.Runtime.InteropServices.COMException(AC.Message);
             }
-            catch (CommunicationException Cm)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -193,7 +193,7 @@ namespace AppServerBridge
             {
                 throw new System.Runtime.InteropServices.COMException(AC.Message);
             }
-            catch (CommunicationException Cm)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -218,7 +218,7 @@ namespace AppServerBridge
             {
                 throw new System.Runtime.InteropServices.COMException(AC.Message);
             }
-            catch (CommunicationException Cm)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
