@@ -91,11 +91,11 @@ namespace AppServerBridge
 
             try
             {
-                object GetRecordMethod = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+                object AS_GetRecordsRes = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 // Params comes back to the caller as "" on every successful path. Whatever the
                 // server wrote into pParams is not copied back.
                 Params = "";
-                return GetRecordMethod;
+                return AS_GetRecordsRes;
             }
             catch (FaultException AC)
             {
@@ -104,16 +104,16 @@ namespace AppServerBridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                object GetRecordMethod = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+                object AS_GetRecordsRes = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 Params = "";
-                return GetRecordMethod;
+                return AS_GetRecordsRes;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object GetRecordMethod = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+                object AS_GetRecordsRes = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 Params = "";
-                return GetRecordMethod;
+                return AS_GetRecordsRes;
             }
             catch (Exception ex)
             {
