@@ -80,7 +80,7 @@ namespace AppServerBridge
 
             object[] pParams;
 
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 pParams = (object[])Params;
             }
@@ -413,8 +413,7 @@ namespace AppServerBridge
             {
                 object[] pDatosIN = (object[])pDataIN;
 
-                int res = com.GenerarRMT(pDatosIN);
-                return res;
+                return com.GenerarRMT(pDatosIN);
             }
             catch (FaultException AC)
             {
