@@ -1,6 +1,5 @@
 using System;
 using System.ServiceModel;
-using System.ServiceModel.Security;
 using System.Runtime.InteropServices;
 using AppServerBridge.ServiceReference;
 
