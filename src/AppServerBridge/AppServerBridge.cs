@@ -28,8 +28,8 @@ namespace AppServerBridge
         /// </summary>
         private const string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente" ;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -528,7 +528,7 @@ namespace AppServerBridge
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            this.Set_Appserver(this.g_host, this.g_port);
             // This goes through the public ProgramLogin, which returns 0 on communication or
             // timeout failures instead of throwing. A reconnect that cannot reach the server
             // therefore passes this check, and the retried call then fails on its own.
@@ -546,8 +546,8 @@ namespace AppServerBridge
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             var wrapper = new ServiceWrapper<IAppServerWcf>(valueA, valueB);
             com = wrapper.Channel;
         }
